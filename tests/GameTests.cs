@@ -43,6 +43,13 @@ public class GameTests {
 		return (List<IssueData>)Field (game, "possibleIssues");
 	}
 
+	// Leaves only that issue in the pool, so the next visitor brings it.
+	static void OnlyInPool (Game game, string path)
+	{
+		Pool (game).Clear ();
+		Pool (game).Add (Issue (path));
+	}
+
 	static IssueData Issue (string path)
 	{
 		return Resources.Load<IssueData> (path);
@@ -132,8 +139,7 @@ public class GameTests {
 	public void GuaranteedFollowupIsAskedByTheSameVisitorAndOnlyItCounts ()
 	{
 		Game game = StartGame ();
-		Pool (game).Clear ();
-		Pool (game).Add (Issue ("Default/Library"));
+		OnlyInPool (game, "Default/Library");
 		Answer (KeyCode.Y);
 		Assert.Equal (Issue ("Default/Library").IssueText, Text ("Text"));
 		object visitor = Field (game, "activeNPC");
@@ -150,8 +156,7 @@ public class GameTests {
 	public void OnceOnlyIssueLeavesThePoolWhenPicked ()
 	{
 		Game game = StartGame ();
-		Pool (game).Clear ();
-		Pool (game).Add (Issue ("Default/Festival"));
+		OnlyInPool (game, "Default/Festival");
 		Answer (KeyCode.Y);
 		Assert.Equal (Issue ("Default/Festival").IssueText, Text ("Text"));
 		Assert.Empty (Pool (game));
@@ -161,23 +166,20 @@ public class GameTests {
 	public void AnswerOptionsJoinThePoolOnceAndListedIssuesLeaveIt ()
 	{
 		Game game = StartGame ();
-		Pool (game).Clear ();
-		Pool (game).Add (Issue ("Default/Market"));
+		OnlyInPool (game, "Default/Market");
 		Answer (KeyCode.Y);
 		Pool (game).Add (Issue ("Options/Caravan"));
 		Player.Press (KeyCode.Y);
 		Player.Step (1);
 		Assert.Single (Pool (game), Issue ("Options/Caravan"));
 
-		Pool (game).Clear ();
-		Pool (game).Add (Issue ("Default/Walls"));
+		OnlyInPool (game, "Default/Walls");
 		Player.Step (12);
 		Player.Press (KeyCode.N);
 		Player.Step (1);
 		Assert.Contains (Issue ("Options/Bandits"), Pool (game));
 
-		Pool (game).Clear ();
-		Pool (game).Add (Issue ("Default/Fields"));
+		OnlyInPool (game, "Default/Fields");
 		Player.Step (12);
 		Pool (game).Add (Issue ("Default/Market"));
 		Player.Press (KeyCode.N);
