@@ -536,11 +536,12 @@ public class Game : MonoBehaviour {
 	}
 
     /// <summary>
-    /// After a loss, answer input stops and the day summary is hidden. Only Y or N (restart) and
-    /// Escape still act.
+    /// After a loss, the answer being played out stops, answer input stops and the day summary is
+    /// hidden. Only Y or N (restart) and Escape still act.
     /// </summary>
     void Lose()
 	{
+		StopAllCoroutines ();
 		AudioManager.Instance.PlaySound2D (paperSound);
 		AudioManager.Instance.PlaySound2D (loseSound);
 

@@ -8,11 +8,13 @@ public class StatDisplay : MonoBehaviour {
 
     int lastAmount = 0;
 	protected int trueValue = 0;
+    Coroutine counting;
 
 	public virtual void SetValue(int amt)
     {
 		trueValue = amt;
-        StartCoroutine(SetValueAsync(amt));
+        if (counting != null) { StopCoroutine(counting); }
+        counting = StartCoroutine(SetValueAsync(amt));
     }
 
     /// <summary>

@@ -11,6 +11,8 @@ public class WealthDisplay : StatDisplay
 	private int coinValue = 0;
 	private List<Transform> coinTransforms = new List<Transform> ();
 	private int coinIndex = 0;
+	private List<Vector3> coinRestPositions;
+	private Coroutine coinDrop;
 
 	bool firstSet = true;
 
@@ -27,14 +29,17 @@ public class WealthDisplay : StatDisplay
 			coinTransforms [i].gameObject.SetActive (false);
 		}
 		coinTransforms = coinTransforms.OrderBy (x => x.localPosition.y).ToList ();
+		coinRestPositions = coinTransforms.Select (x => x.localPosition).ToList ();
 	}
 
 	public override void SetValue (int amt)
 	{
 		base.SetValue(amt);
 
-		StopCoroutine (CoinDropAsync ());
-		StartCoroutine (CoinDropAsync ());
+		if (coinDrop != null) {
+			StopCoroutine (coinDrop);
+		}
+		coinDrop = StartCoroutine (CoinDropAsync ());
 	}
 
 	/// <summary>
@@ -48,7 +53,7 @@ public class WealthDisplay : StatDisplay
 
 		while (coinValue <= trueValue - wealthPerCoin) {
 			coinValue = Mathf.Min (trueValue, coinValue + wealthPerCoin);
-			if (coinValue >= 0) {
+			if (coinValue > 0) {
 				AddCoin (firstSet);
 				if (!firstSet) {
 					yield return new WaitForSeconds (0.05f);
@@ -58,7 +63,7 @@ public class WealthDisplay : StatDisplay
 
 		while (coinValue >= trueValue + wealthPerCoin) {
 			coinValue = Mathf.Max (trueValue, coinValue - wealthPerCoin);
-			if (coinValue >= 0) {
+			if (coinValue >= 0 && coinValue < coinIndex * wealthPerCoin) {
 				RemoveCoin ();
 				if (!firstSet) {
 					yield return new WaitForSeconds (0.05f);
@@ -81,8 +86,8 @@ public class WealthDisplay : StatDisplay
 			if (!instant) {
 				// The coin is lifted by separation and bounces back to its rest spot. The impact
 				// sound plays 0.7 to 0.8 s later.
-				coinTransforms [coinIndex].localPosition += Vector3.up * separation;
-				Go.to (coinTransforms [coinIndex], 2, new GoTweenConfig ().localPosition (coinTransforms [coinIndex].localPosition - Vector3.up * separation).setEaseType (GoEaseType.BounceOut));
+				coinTransforms [coinIndex].localPosition = coinRestPositions [coinIndex] + Vector3.up * separation;
+				Go.to (coinTransforms [coinIndex], 2, new GoTweenConfig ().localPosition (coinRestPositions [coinIndex]).setEaseType (GoEaseType.BounceOut));
 				Invoke ("CoinImpact", Random.Range (0.7f, 0.8f));
 			}
 			coinIndex++;

@@ -314,6 +314,12 @@ public class GameTests {
 		Assert.Equal (35, coins.Count (c => c.gameObject.activeSelf) - 1);
 		Assert.Equal (6.8f, coins [35].localPosition.y, 3);
 		Assert.Contains ("coin impact", Player.Sounds);
+
+		game.ChangeWealth (-185);
+		Player.Step (3);
+		game.ChangeWealth (10);
+		Player.Step (3);
+		Assert.Equal (0, coins.Count (c => c.gameObject.activeSelf) - 1);
 	}
 
 	[Fact]
@@ -347,6 +353,16 @@ public class GameTests {
 		Assert.Null (Text ("Lose window"));
 		Assert.NotNull (Text ("Start window"));
 		Assert.Equal (new[] { 100, 200, 100 }, new[] { fresh.CityPopulation, fresh.CityWealth, fresh.CityHappiness });
+
+		// An answer that empties the city plays out no further: no other visitor comes.
+		Player.Press (KeyCode.Y);
+		Player.Step (8);
+		typeof (Game).GetField ("cityPopulation", BindingFlags.Instance | BindingFlags.NonPublic).SetValue (fresh, 5);
+		Answer (KeyCode.N);
+		Player.Step (10);
+		Assert.NotNull (Text ("Lose window"));
+		Assert.Equal (Issue ("Story/Tutorial"), Field (fresh, "activeIssue"));
+		Assert.False ((bool)Field (fresh, "wantsInput"));
 	}
 
 	[Fact]

@@ -224,6 +224,11 @@ namespace UnityEngine {
 			Player.StopCoroutines (c => c.routine == routine);
 		}
 
+		public void StopCoroutine (Coroutine coroutine)
+		{
+			coroutine.done = true;
+		}
+
 		public void StopAllCoroutines ()
 		{
 			Player.StopCoroutines (c => ReferenceEquals (c.owner, this));
