@@ -88,22 +88,22 @@ public class DayResultsWindow : UnityEngine.MonoBehaviour
 
     private System.Collections.IEnumerator DayEndedAsync(int happyChange, int populationChange, int wealthChange, int dayNum)
     {
-        var gren = new UnityEngine.Color(0f, 0.5f, 0f, 1f);
+        var green = new UnityEngine.Color(0f, 0.5f, 0f, 1f);
         // Positive changes are dark green, negative ones red, and zero is overridden to black just
         // below.
-        this.happyLabel.color = happyChange >= 0 ? gren : UnityEngine.Color.red;
+        this.happyLabel.color = happyChange >= 0 ? green : UnityEngine.Color.red;
         if (happyChange == 0)
         {
             this.happyLabel.color = UnityEngine.Color.black;
         }
 
-        this.populationLabel.color = populationChange >= 0 ? gren : UnityEngine.Color.red;
+        this.populationLabel.color = populationChange >= 0 ? green : UnityEngine.Color.red;
         if (populationChange == 0 )
         {
             this.populationLabel.color = UnityEngine.Color.black;
         }
 
-        this.wealthLabel.color = wealthChange >= 0 ? gren : UnityEngine.Color.red;
+        this.wealthLabel.color = wealthChange >= 0 ? green : UnityEngine.Color.red;
         if (wealthChange == 0 )
         {
             this.wealthLabel.color = UnityEngine.Color.black;
