@@ -171,7 +171,7 @@ public class Game : MonoBehaviour {
 		// The new visitor spawns 1.5 seconds after the old one starts walking out.
 		yield return new WaitForSeconds (1.5f);
 
-		activeNPC = Instantiate (npcPrefab, Vector3.right * NPC.RIGHT_POS, Quaternion.identity) as NPC;
+		activeNPC = Instantiate (npcPrefab, Vector3.right * NPC.RIGHT_POS, Quaternion.identity);
 
 		// Priority order: tutorial first, then the endgame issue once population reaches 250, then
 		// a regular issue while wealth is above zero, else a bailout issue.
@@ -532,7 +532,7 @@ public class Game : MonoBehaviour {
 	{
 		// Floaters spawn at a random offset around floaterSpot: up to 2 units sideways, 1 up or
 		// down and 2.5 in depth.
-		return Instantiate (floaterPrefab, floaterSpot.position + Vector3.right * Random.Range (-2f, 2f) + Vector3.up * Random.Range(-1f, 1f) + Vector3.forward * Random.Range(-2.5f, 2.5f), Quaternion.identity) as Floater;
+		return Instantiate (floaterPrefab, floaterSpot.position + Vector3.right * Random.Range (-2f, 2f) + Vector3.up * Random.Range(-1f, 1f) + Vector3.forward * Random.Range(-2.5f, 2.5f), Quaternion.identity);
 	}
 
     /// <summary>
